@@ -1,0 +1,33 @@
+using Velnotec.Sdk.Enums;
+
+namespace Velnotec.Windows.Service;
+
+public class Constants
+{
+    public const string ClientId = "<client-id>";
+
+    public const string GrantType = "refresh_token";
+
+    public const string RedirectUri = "https://login.devicelock.example/oauth2/nativeclient";
+
+    public const string TokenEndpoint = "https://login.devicelock.example/devicelock.onmicrosoft.com/oauth2/v2.0/token?p=b2c_1_signup_signin";
+
+    public const string ApiBaseUrl = "https://api.devicelock.example";
+
+    public static readonly string? SignalRUrl =
+    #if DEBUG
+        "https://api-beta.devicelock.example/control";
+#else
+        "https://api.devicelock.example/control";
+#endif
+
+    public const Capabilities
+        DeviceCapabilities =
+            Capabilities.CapableOfLocking |
+            Capabilities.CapableOfPanicing |
+            Capabilities.CapableOfRebooting |
+            Capabilities.CapableOfShuttingDown |
+            Capabilities.CapableOfIdleDetection;
+
+    public const int BuildNumber = 320;
+}
