@@ -62,7 +62,7 @@ public class WindowsBackgroundService : BackgroundService
     /// Raised after every successful registration, including after reconnects, so StartMonitoring
     /// may be called more than once.
     /// </summary>
-    private async void ApiService_ApiReady(object? sender, Velnotec.Sdk.Models.DeviceConfiguration e)
+    private async void ApiService_ApiReady(object? sender, Velnotec.Sdk.Models.Device e)
     {
         Console.WriteLine("ApiService_ApiReady");
         // Polls every 2 seconds; the idle threshold comes from the server's device configuration.

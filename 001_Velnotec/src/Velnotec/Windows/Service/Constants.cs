@@ -23,11 +23,11 @@ public class Constants
 
     public const Capabilities
         DeviceCapabilities =
-            Capabilities.CapableOfLocking |
-            Capabilities.CapableOfPanicing |
-            Capabilities.CapableOfRebooting |
-            Capabilities.CapableOfShuttingDown |
-            Capabilities.CapableOfIdleDetection;
+            Capabilities.Lock |
+            Capabilities.Panic |
+            Capabilities.Reboot |
+            Capabilities.Shutdown |
+            Capabilities.AdvancedIdleReporting;
 
     public const int BuildNumber = 320;
 }

@@ -61,7 +61,7 @@ public class ServiceController : ControllerBase
                 {
                     cryptoService.Renew();
                 }
-                return Unauthorized(new { cryptoService.PairingId, cryptoService.Key, Purpose = QrPurpose.Login, Environment.MachineName });
+                return Unauthorized(new { cryptoService.PairingId, cryptoService.Key, Purpose = QrPurpose.LinkPcToAccount, Environment.MachineName });
             }
         }
     }

@@ -30,13 +30,13 @@ public class ApiService
     public string? FirstName { get; set; }
     public string? LastName { get; set; }
 
-    public DeviceConfiguration DeviceConfiguration { get; private set; }
+    public Device DeviceConfiguration { get; private set; }
 
     public event EventHandler<int>? PanicRequested;
     public event EventHandler? LockRequested;
     public event EventHandler? RebootRequested;
     public event EventHandler? ShutdownRequested;
-    public event EventHandler<DeviceConfiguration>? ApiReady;
+    public event EventHandler<Device>? ApiReady;
 
     public async Task DisconnectAsync()
     {
@@ -133,7 +133,7 @@ public class ApiService
             Console.WriteLine("RegisterDevice_v4");
             var currentStatus = await windowsProtectionService.IsWorkStationLockedAsync() ? DeviceStatus.Locked : DeviceStatus.Unlocked;
 
-            var reply = await hubConnection.InvokeAsync<DeviceConfiguration>("RegisterDevice_v4", currentStatus, Environment.MachineName, Constants.DeviceCapabilities, Constants.BuildNumber);
+            var reply = await hubConnection.InvokeAsync<Device>("RegisterDevice_v4", currentStatus, Environment.MachineName, Constants.DeviceCapabilities, Constants.BuildNumber);
             DeviceConfiguration = reply;
 
             ApiReady?.Invoke(this, DeviceConfiguration);
