@@ -12,9 +12,9 @@ public class Constants
 
     public const string TokenEndpoint = "https://login.devicelock.example/devicelock.onmicrosoft.com/oauth2/v2.0/token?p=b2c_1_signup_signin";
 
-    public const string ApiBaseUrl = "https://api.devicelock.example";
+    public static readonly string ApiBaseUrl = Environment.GetEnvironmentVariable("VELNOTEC_API_URL") ?? "https://api.devicelock.example";
 
-    public static readonly string? SignalRUrl =
+    public static readonly string? SignalRUrl = Environment.GetEnvironmentVariable("VELNOTEC_HUB_URL") ??
     #if DEBUG
         "https://api-beta.devicelock.example/control";
 #else
