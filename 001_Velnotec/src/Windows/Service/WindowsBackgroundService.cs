@@ -53,7 +53,7 @@ public class WindowsBackgroundService : BackgroundService
             // the state being lost.
             if (await apiService.ReportIdleV2(e) == false)
             {
-                windowsProtectionService.ResetIdle();
+                windowsProtectionService.ResetIdleV2();
             }
         }
     }

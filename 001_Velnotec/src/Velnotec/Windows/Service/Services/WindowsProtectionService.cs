@@ -40,6 +40,8 @@ public class WindowsProtectionService
             cts = new CancellationTokenSource();
         }
 
+        // A stop asked for while no loop ran must not end the new one.
+        abort = false;
         loopingTask = Task.Factory.StartNew(
 
             async () =>
