@@ -134,9 +134,8 @@ public class ControlHub(Cloud cloud) : Hub
     /// </summary>
     public Device RegisterDevice_v4(DeviceStatus status, string machineName, Capabilities capabilities, int buildNumber)
     {
-        cloud.Record($"hub RegisterDevice_v4 {status} {machineName} {(ulong)capabilities} {buildNumber}");
-        var user = cloud.UserOf(Context.GetHttpContext()!) ?? throw new HubException("Unknown access token.");
-        return new Device
+        var user = cloud.UserOf(Context.GetHttpContext()!);
+        var device = user is null ? null : new Device
         {
             Id = new Guid(MD5.HashData(Encoding.UTF8.GetBytes($"{user.Id}/{machineName}"))),
             OwnerUserId = user.Id,
@@ -146,6 +145,8 @@ public class ControlHub(Cloud cloud) : Hub
             IdleDetectionDuration = TimeSpan.FromMinutes(1),
             ConnectionId = Context.ConnectionId
         };
+        cloud.Record($"hub RegisterDevice_v4 {status} {machineName} {(ulong)capabilities} {buildNumber} -> {device?.Id.ToString() ?? "refused"}");
+        return device ?? throw new HubException("Unknown access token.");
     }
 
     public void LockedOnDemand() => cloud.Record("hub LockedOnDemand");
