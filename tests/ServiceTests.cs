@@ -28,6 +28,7 @@ public class ServiceTests
 
         // A sign-out before any pairing does not stop the monitoring that pairing starts.
         await rig.PairAsync();
+        await Task.Delay(2500);
         rig.EditSession(s => s["Locked"] = true);
         await rig.WaitForLogAsync("POST /devicesLogs .* Locked");
     }

@@ -16,7 +16,8 @@ using Velnotec.Sdk.Models;
 var builder = WebApplication.CreateBuilder(args);
 builder.Logging.SetMinimumLevel(LogLevel.Warning);
 builder.Services.AddSingleton<Cloud>();
-builder.Services.AddSignalR();
+// Pings every 5 seconds: the service drops a hub that stays silent for 10.
+builder.Services.AddSignalR(options => options.KeepAliveInterval = TimeSpan.FromSeconds(5));
 var app = builder.Build();
 app.UseWebSockets();
 
