@@ -163,6 +163,12 @@ public class ServiceTests
 
         await rig.WaitForLogAsync($"hub Idle_v2 {await rig.DeviceIdAsync()} 1");
         Assert.InRange(rig.RunIdleHelper(), 90, 120);
+
+        // With the cloud gone the next minute's report fails, and the next round tries again.
+        rig.StopApi();
+        await rig.WaitUntil(async () => !(await rig.StatusAsync()).Body.GetProperty("connected").GetBoolean(), "the hub to drop");
+        rig.EditSession(s => s["LastInputTime"] = DateTimeOffset.Now.AddSeconds(-150));
+        await rig.WaitUntil(() => Task.FromResult(rig.Count("Idle Elapsed Minute 2") >= 2), "a second try");
     }
 
     [Fact]

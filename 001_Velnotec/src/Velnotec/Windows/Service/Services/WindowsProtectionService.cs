@@ -78,8 +78,9 @@ public class WindowsProtectionService
                         if (lastReportingIdleMinute < isIdleRounded)
                         {
                             Console.WriteLine($"Idle Elapsed Minute {isIdleRounded}");
-                            IdleMinuteElapsed?.Invoke(this, ((long)isIdleRounded));
+                            // Set first, so a handler that fails at once can reset it for a retry.
                             lastReportingIdleMinute = (long)isIdleRounded;
+                            IdleMinuteElapsed?.Invoke(this, ((long)isIdleRounded));
                         }
                     }
                     else if (lastReportingIdleMinute > 0)
