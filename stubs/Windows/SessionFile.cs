@@ -26,11 +26,24 @@ public class SessionFile
         Environment.GetEnvironmentVariable("VELNOTEC_SESSION_FILE")
         ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Velnotec", "session.json");
 
+    /// <summary>
+    /// A file caught half written by a person's editor is read again.
+    /// </summary>
     public static SessionFile Read()
     {
-        if (!File.Exists(FilePath))
-            return new SessionFile();
-        return JsonSerializer.Deserialize<SessionFile>(File.ReadAllText(FilePath)) ?? new SessionFile();
+        for (var attempt = 1; ; attempt++)
+        {
+            if (!File.Exists(FilePath))
+                return new SessionFile();
+            try
+            {
+                return JsonSerializer.Deserialize<SessionFile>(File.ReadAllText(FilePath)) ?? new SessionFile();
+            }
+            catch (JsonException) when (attempt < 5)
+            {
+                Thread.Sleep(100);
+            }
+        }
     }
 
     /// <summary>
