@@ -1,6 +1,6 @@
 // Stand-in for DPAPI (System.Security.Cryptography.ProtectedData throws off Windows). The data is
 // kept readable behind an HMAC of the entropy: Unprotect gives back exactly what Protect was given
-// with the same entropy and scope, and throws CryptographicException otherwise. It does not hide the
+// with the same entropy, and throws CryptographicException otherwise. It does not hide the
 // data from a reader of the file.
 namespace System.Security.Cryptography;
 
@@ -22,8 +22,9 @@ public static class ProtectedData
         if (encryptedData.Length < tagSize)
             throw new CryptographicException("The data is too short to be protected data.");
         var userData = encryptedData[tagSize..];
-        if (!CryptographicOperations.FixedTimeEquals(encryptedData.AsSpan(0, tagSize), Tag(userData, optionalEntropy, scope)))
-            throw new CryptographicException("The data was not protected with this entropy and scope.");
+        // As with DPAPI, the scope that the data was protected under counts, not the one asked for.
+        if (!Enum.GetValues<DataProtectionScope>().Any(s => CryptographicOperations.FixedTimeEquals(encryptedData.AsSpan(0, tagSize), Tag(userData, optionalEntropy, s))))
+            throw new CryptographicException("The data was not protected with this entropy.");
         return userData;
     }
 

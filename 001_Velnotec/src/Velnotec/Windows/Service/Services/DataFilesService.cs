@@ -28,10 +28,9 @@ public class DataFilesService<T> where T : new()
     private readonly string dataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Velnotec");
     private const int entropySize = 16;
     /// <summary>
-    /// LocalMachine scope lets any account on this machine decrypt the file, not only the user who
-    /// saved it.
+    /// CurrentUser scope lets only the account that saved the file (the service's) decrypt it.
     /// </summary>
-    private DataProtectionScope scope = DataProtectionScope.LocalMachine;
+    private DataProtectionScope scope = DataProtectionScope.CurrentUser;
 
     public DataFilesService(string fileName)
     {
