@@ -79,6 +79,8 @@ public class OAuthRopc
     public Task SignoutAsync()
     {
         IsAuthenticated = false;
+        // The file goes, and so does the token kept in memory, which a later save would write back.
+        configurationManager.Data.RefreshToken = null;
         configurationManager.DeleteConfiguration();
         tokenExpiry = DateTimeOffset.UtcNow;
         refreshToken = "";
@@ -129,7 +131,8 @@ public class OAuthRopc
                             return;
                         }
                         accessToken = tokenResponse.access_token;
-                        refreshToken = tokenResponse.refresh_token;
+                        // A retry after this point must use the rotated token: the old one is spent.
+                        refreshToken = refreshTokenToUse = tokenResponse.refresh_token;
                         tokenExpiry = DateTimeOffset.UtcNow.AddSeconds(tokenResponse.token_expiry);
                         configurationManager.Data.RefreshToken = tokenResponse.refresh_token;
                         configurationManager.Save();
@@ -146,8 +149,9 @@ public class OAuthRopc
                         return;
                     }
                 }
-                catch
+                catch (Exception e)
                 {
+                    Console.WriteLine(e.Message);
                 }
                 await Task.Delay(5000);
             }
