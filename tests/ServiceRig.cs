@@ -112,14 +112,19 @@ sealed class ServiceRig : IDisposable
     public JsonObject Session
         => File.Exists(sessionFile) ? JsonNode.Parse(File.ReadAllText(sessionFile))!.AsObject() : [];
 
-    /// <summary>
-    /// Written whole and moved into place, as the Windows stand-in reads it at any time.
-    /// </summary>
     public void EditSession(Action<JsonObject> change)
     {
         var session = Session;
         change(session);
-        File.WriteAllText(sessionFile + ".edit", session.ToJsonString());
+        WriteSession(session.ToJsonString());
+    }
+
+    /// <summary>
+    /// Written whole and moved into place, as the Windows stand-in reads it at any time.
+    /// </summary>
+    public void WriteSession(string text)
+    {
+        File.WriteAllText(sessionFile + ".edit", text);
         File.Move(sessionFile + ".edit", sessionFile, true);
     }
 

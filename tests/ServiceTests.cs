@@ -151,6 +151,12 @@ public class ServiceTests
 
         await Task.Delay(2500);
         Assert.False((bool)rig.Session["Locked"]!);
+
+        // A session query that fails for a while does not end monitoring.
+        rig.WriteSession("{");
+        await Task.Delay(4000);
+        rig.WriteSession("""{"Locked": true}""");
+        await rig.WaitForLogAsync($"POST /devicesLogs {device} Locked", 2);
     }
 
     [Fact]
@@ -195,5 +201,15 @@ public class ServiceTests
         await rig.CommandAsync("ReInitialize");
 
         await rig.WaitForLogAsync($"hub RegisterDevice_v4 Unlocked {machine} 47 320", 2);
+
+        // Registered again while monitoring restarts: one loop is left, so a sign-out stops it.
+        await rig.CommandAsync("ReInitialize");
+        await rig.WaitForLogAsync($"hub RegisterDevice_v4 Unlocked {machine} 47 320", 3);
+        await Task.Delay(3000);
+        await rig.GetServiceAsync("/Service/signout");
+        await Task.Delay(2500);
+        rig.EditSession(s => s["Locked"] = true);
+        await Task.Delay(3000);
+        Assert.DoesNotMatch("POST /devicesLogs .* Locked", await rig.LogAsync());
     }
 }

@@ -1,8 +1,8 @@
 // Stand-in for Vanara.PInvoke's AdvApi32, User32, WTSApi32 (not served here) and Kernel32 (served,
 // but it needs kernel32.dll). Processes started "as the user" run here as child processes; the
-// rundll32 command line that locks the workstation locks the session of the session file; an exit
-// request is recorded in that file and printed, and does not stop this machine. Token and privilege
-// calls succeed.
+// rundll32 command line that locks the workstation locks the session of the session file a moment
+// later, as a process of its own would; an exit request is recorded in that file and printed, and
+// does not stop this machine. Token and privilege calls succeed.
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Text;
@@ -11,9 +11,14 @@ using Velnotec.Stubs.Windows;
 
 namespace Vanara.PInvoke;
 
-public class HTOKEN(IntPtr handle)
+/// <summary>
+/// Stands for Vanara's HTOKEN and SafeHTOKEN alike; no system handle lies behind it here.
+/// </summary>
+public class HTOKEN(IntPtr handle) : IDisposable
 {
     public IntPtr Handle { get; } = handle;
+
+    public void Dispose() { }
 }
 
 public enum ShowWindowCommand
@@ -54,9 +59,11 @@ public static class Kernel32
     {
     }
 
-    public class SafePROCESS_INFORMATION
+    public class SafePROCESS_INFORMATION : IDisposable
     {
         public Process? hProcess { get; init; }
+
+        public void Dispose() => hProcess?.Dispose();
     }
 
     public static uint WTSGetActiveConsoleSessionId() => 1;
@@ -144,8 +151,12 @@ public static class AdvApi32
         processInformation = new Kernel32.SafePROCESS_INFORMATION();
         if (commandLine == "rundll32.exe user32.dll,LockWorkStation")
         {
-            SessionFile.Update(s => s.Locked = true);
-            SystemEvents.OnSessionSwitch(SessionSwitchReason.SessionLock);
+            // As with rundll32, the session is locked by a process of its own, a moment later.
+            Task.Delay(300).ContinueWith(_ =>
+            {
+                SessionFile.Update(s => s.Locked = true);
+                SystemEvents.OnSessionSwitch(SessionSwitchReason.SessionLock);
+            });
             return true;
         }
 

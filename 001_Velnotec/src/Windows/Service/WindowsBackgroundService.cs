@@ -124,8 +124,12 @@ public class WindowsBackgroundService : BackgroundService
     {
         windowsProtectionService.LockWorkStation();
 
-        // Lock and on-demand reports are sent only if the station reads as locked right after the
-        // request.
+        // The lock is done by a process of its own, so it may take a moment. Lock and on-demand
+        // reports are sent only if the station reads as locked within five seconds of the request.
+        for (var waited = 0; waited < 5000 && !windowsProtectionService.IsWorkStationLocked(); waited += 250)
+        {
+            await Task.Delay(250);
+        }
         if (windowsProtectionService.IsWorkStationLocked())
         {
             await apiService.ReportLockedOnDemand();

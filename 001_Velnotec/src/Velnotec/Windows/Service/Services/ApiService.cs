@@ -205,6 +205,7 @@ public class ApiService
         }
         catch (Exception e)
         {
+            Console.WriteLine(e.Message);
         }
     }
 

@@ -42,19 +42,22 @@ public class WindowsProtectionService
 
         // A stop asked for while no loop ran must not end the new one.
         abort = false;
+        // Each loop keeps its own source: one whose source was cancelled or replaced ends.
+        var loopCts = cts;
         loopingTask = Task.Factory.StartNew(
 
             async () =>
             {
-                while (!cancellationToken.IsCancellationRequested && !cts.Token.IsCancellationRequested)
+                while (!cancellationToken.IsCancellationRequested && !loopCts.IsCancellationRequested && loopCts == cts)
                 {
                     // Run both checks in parallel
                     var newIsLockedTask = IsWorkStationLockedAsync();
                     var newIsIdleTask = IsWorkstationIdleAsync(idleDetectionThreshold);
 
-                    try { Task.WaitAll(newIsLockedTask, newIsIdleTask); } catch { }
+                    try { Task.WaitAll(newIsLockedTask, newIsIdleTask); } catch (Exception e) { Console.WriteLine(e.Message); }
 
-                    bool newIsLocked = await newIsLockedTask;
+                    // A lock check that failed keeps the last known state this round; the loop goes on.
+                    bool newIsLocked = newIsLockedTask.IsCompletedSuccessfully ? newIsLockedTask.Result : isLocked;
                     bool newIsIdle = await newIsIdleTask;
 
                     // Handle lock state change
@@ -157,7 +160,8 @@ public class WindowsProtectionService
         }
         catch (Exception exception)
         {
-            return true;
+            Console.WriteLine(exception.Message);
+            return false;
         }
     }
 
@@ -200,6 +204,9 @@ public class WindowsProtectionService
             command,
             null, null, false,
     Kernel32.CREATE_PROCESS.NORMAL_PRIORITY_CLASS, null, null, ref startInfo, out var procInfo);
+        procInfo.Dispose();
+        hUserTokenDup.Dispose();
+        hUserToken.Dispose();
     }
 
     public async Task LockWorkStationAsync()
@@ -231,7 +238,8 @@ public class WindowsProtectionService
     {
         var lii = User32.LASTINPUTINFO.Default;
         User32.GetLastInputInfo(ref lii);
-        long difference = Environment.TickCount - lii.dwTime;
+        // Both are the same 32-bit millisecond count, so the difference is taken in uint and wraps.
+        long difference = unchecked((uint)Environment.TickCount - lii.dwTime);
         return TimeSpan.FromMilliseconds(difference);
     }
 
@@ -253,6 +261,8 @@ public class WindowsProtectionService
             Kernel32.CREATE_PROCESS.CREATE_NO_WINDOW, null, null, ref startupInfo, out procInfo);
         Kernel32.WaitForSingleObject(procInfo.hProcess, uint.MaxValue);
         Kernel32.GetExitCodeProcess(procInfo.hProcess, out var exitCode);
+        procInfo.Dispose();
+        hAccessToken.Dispose();
         return exitCode;
     }
 }
