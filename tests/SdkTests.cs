@@ -104,12 +104,12 @@ public class PlanTests
         Assert.False(subscription.IsPaid);
         Assert.True(subscription.IsPromo);
 
-        subscription.Name = "free";
-        Assert.Equal("Free", subscription.DisplayName);
-
         subscription.Name = "Enterprise";
         Assert.Equal("Enterprise", subscription.DisplayName);
         Assert.True(subscription.IsPromo);
+
+        subscription.Name = "free";
+        Assert.Equal("Free", subscription.DisplayName);
     }
 
     [Fact]
@@ -140,6 +140,7 @@ public class PlanTests
         Assert.Equal("Unlimited locks", locks_unlimited.GetLocalizedDescription());
         Assert.Equal("Year", Durations.Year.GetLocalizedDescription());
         Assert.Equal("None", None.GetLocalizedDescription());
+        Assert.Equal("locks_free, reboots_free", (locks_free | reboots_free).GetLocalizedDescription());
     }
 
     [Fact]

@@ -49,13 +49,13 @@ public static class EnumExtender
 			return null;
 
 		// A value that is not a named member, such as a combination of flags, finds no field and
-		// throws here.
+		// gives this text.
 		string description = @enum.ToString();
 
 		// Reads DescriptionAttribute, including the localized subclass, from the enum field;
 		// without one the member name is returned.
-		var attr = (DescriptionAttribute[])@enum.GetType().GetField(description).GetCustomAttributes(typeof(DescriptionAttribute), false);
-		if (attr.Any())
+		var attr = (DescriptionAttribute[])@enum.GetType().GetField(description)?.GetCustomAttributes(typeof(DescriptionAttribute), false);
+		if (attr?.Any() == true)
 			return attr[0].Description;
 
 		return description;

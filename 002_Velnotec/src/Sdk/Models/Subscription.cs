@@ -23,25 +23,27 @@ public partial class Subscription
             // gold. Matching ignores case.
             if (Name.ToLowerInvariant().Contains("gold"))
             {
-                // Writes the field rather than IsPaid, so reading DisplayName raises no change
-                // notice for IsPaid.
-                isPaid = true;
+                // Sets IsPaid and IsPromo through their properties, so bindings to them are told.
+                IsPaid = true;
+                IsPromo = false;
                 return SharedUiTexts.GoldPlanName;
             }
             if (Name.ToLowerInvariant().Contains("silver"))
             {
-                isPaid = true;
+                IsPaid = true;
+                IsPromo = false;
                 return SharedUiTexts.SilverPlanName;
             }
             if (Name.ToLowerInvariant().Contains("promo"))
             {
-                isPaid = false;
+                IsPaid = false;
                 IsPromo = true;
                 return SharedUiTexts.PromotionalPlanName;
             }
             if (Name.ToLowerInvariant().Contains("free"))
             {
-                isPaid = false;
+                IsPaid = false;
+                IsPromo = false;
                 return SharedUiTexts.FreePlanName;
             }
             // Unmatched names are shown as is, and IsPaid and IsPromo are left unchanged.
