@@ -49,7 +49,7 @@ sealed class ServiceRig : IDisposable
     public async Task StartServiceAsync()
     {
         var started = Count("Now listening on: " + service);
-        serviceProcess = Launch("001_Velnotec/src", "Velnotec.Windows.Service");
+        serviceProcess = Launch("src/Velnotec.Windows.Service", "Velnotec.Windows.Service");
         await WaitUntil(() => Task.FromResult(Count("Now listening on: " + service) > started), "the service");
     }
 
@@ -62,7 +62,7 @@ sealed class ServiceRig : IDisposable
     /// </summary>
     public int RunIdleHelper()
     {
-        using var helper = Launch("001_Velnotec/src", "Velnotec.Windows.Service", "idle");
+        using var helper = Launch("src/Velnotec.Windows.Service", "Velnotec.Windows.Service", "idle");
         helper.WaitForExit();
         return helper.ExitCode;
     }
