@@ -1,12 +1,10 @@
 using Velnotec.Windows.Service.Models;
 using Velnotec.Windows.Service.Services;
-using Velnotec.Windows.Service;
 using Microsoft.Extensions.Hosting.WindowsServices;
 using Microsoft.Win32;
 using System.Text.Json;
-using Windows.Service;
 
-namespace Service;
+namespace Velnotec.Windows.Service;
 
 public class Program
 {

@@ -1,10 +1,9 @@
 using Velnotec.Sdk.Enums;
 using Velnotec.Sdk.Models;
-using Velnotec.Windows.Service;
 using Velnotec.Windows.Service.Services;
 using Velnotec.Windows.Service.Models;
 
-namespace Windows.Service;
+namespace Velnotec.Windows.Service;
 
 /// <summary>
 /// Hosted service that wires the auth, hub and protection services together; every handler here is
