@@ -97,13 +97,13 @@ public class WindowsBackgroundService : BackgroundService
     private async void ApiService_ShutdownRequested(object? sender, EventArgs e)
     {
         await apiService.ReportShutdownInitiated();
-        windowsProtectionService.ShutdownWorkStationAsync();
+        windowsProtectionService.ShutdownWorkStation();
     }
 
     private async void ApiService_RebootRequested(object? sender, EventArgs e)
     {
         await apiService.ReportRebootInitiated();
-        windowsProtectionService.RebootWorkStationAsync();
+        windowsProtectionService.RebootWorkStation();
     }
 
     /// <summary>

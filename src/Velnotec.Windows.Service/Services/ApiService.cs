@@ -311,14 +311,14 @@ public class ApiService
     /// The pairing endpoint is called without a token; the payload's "data" field is base64,
     /// decrypted with the given key, and the resulting text is used as the refresh token.
     /// </summary>
-    public async Task<bool> LoadPairingAsync(Guid pairingKey, byte[] encryptionKey)
+    public async Task<bool> LoadPairingAsync(Guid pairingId, byte[] encryptionKey)
     {
         try
         {
             using var client = new HttpClient();
             client.DefaultRequestHeaders.Clear();
 
-            HttpResponseMessage response = await client.GetAsync($"{Constants.ApiBaseUrl}/devices/pairing?api-version=1.0&pairingId={pairingKey}");
+            HttpResponseMessage response = await client.GetAsync($"{Constants.ApiBaseUrl}/devices/pairing?api-version=1.0&pairingId={pairingId}");
 
             if (response.IsSuccessStatusCode)
             {

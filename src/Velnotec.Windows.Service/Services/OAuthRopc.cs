@@ -136,7 +136,7 @@ public class OAuthRopc
                         tokenExpiry = DateTimeOffset.UtcNow.AddSeconds(tokenResponse.token_expiry);
                         configurationManager.Data.RefreshToken = tokenResponse.refresh_token;
                         configurationManager.Save();
-                        decodeTokenAsync();
+                        DecodeToken();
                         IsAuthenticated = true;
                         AuthenticationSuccessful?.Invoke(this, EventArgs.Empty);
                         return;
@@ -165,7 +165,7 @@ public class OAuthRopc
     }
 
 
-    public void decodeTokenAsync()
+    public void DecodeToken()
     {
         var parts = accessToken.Split('.');
 

@@ -74,16 +74,16 @@ public class WindowsProtectionService
                         }
                     }
 
-                    var isIdleRounded = Math.Truncate(LastActive.TotalMinutes);
+                    var idleMinutes = Math.Truncate(LastActive.TotalMinutes);
                     if (newIsIdle)
                     {
 
-                        if (lastReportingIdleMinute < isIdleRounded)
+                        if (lastReportingIdleMinute < idleMinutes)
                         {
-                            Console.WriteLine($"Idle Elapsed Minute {isIdleRounded}");
+                            Console.WriteLine($"Idle Elapsed Minute {idleMinutes}");
                             // Set first, so a handler that fails at once can reset it for a retry.
-                            lastReportingIdleMinute = (long)isIdleRounded;
-                            IdleMinuteElapsed?.Invoke(this, ((long)isIdleRounded));
+                            lastReportingIdleMinute = (long)idleMinutes;
+                            IdleMinuteElapsed?.Invoke(this, ((long)idleMinutes));
                         }
                     }
                     else if (lastReportingIdleMinute > 0)
@@ -133,8 +133,8 @@ public class WindowsProtectionService
     {
         try
         {
-            var isIdleSessions = server.GetSessions().Where(s => s.IsLocked == false);
-            foreach (var session in isIdleSessions)
+            var unlockedSessions = server.GetSessions().Where(s => s.IsLocked == false);
+            foreach (var session in unlockedSessions)
             {
                 if (session.WindowStationName == "Console")
                 {
@@ -215,12 +215,12 @@ public class WindowsProtectionService
         await Task.CompletedTask;
     }
 
-    public void ShutdownWorkStationAsync()
+    public void ShutdownWorkStation()
     {
         DoExitWin(User32.ExitWindowsFlags.EWX_SHUTDOWN | User32.ExitWindowsFlags.EWX_FORCE);
     }
 
-    public void RebootWorkStationAsync()
+    public void RebootWorkStation()
     {
         DoExitWin(User32.ExitWindowsFlags.EWX_REBOOT | User32.ExitWindowsFlags.EWX_FORCE);
     }
