@@ -54,8 +54,7 @@ public class Program
         // registration.
         builder.Services.AddSingleton(sp =>
         {
-            var cp = sp.GetRequiredService<DataFilesService<Configuration>>();
-            return new OAuthRopc(cp, Environment.GetEnvironmentVariable("VELNOTEC_TOKEN_URL") ?? "https://login.devicelock.example/devicelock.onmicrosoft.com/oauth2/v2.0/token?p=b2c_1_ropc", "openid offline_access <api-app-id>", "<api-app-id>", "");
+            return new OAuthRopc(sp.GetRequiredService<DataFilesService<Configuration>>(), Environment.GetEnvironmentVariable("VELNOTEC_TOKEN_URL") ?? "https://login.devicelock.example/devicelock.onmicrosoft.com/oauth2/v2.0/token?p=b2c_1_ropc", "openid offline_access <api-app-id>", "<api-app-id>", "");
         });
         builder.Services.AddHostedService<WindowsBackgroundService>();
         builder.Host.ConfigureLogging((context, logging) =>

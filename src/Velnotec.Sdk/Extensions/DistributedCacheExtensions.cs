@@ -57,8 +57,7 @@ public static class DistributedCacheExtensions
 	public static byte[] ToByteArray<T>(this T obj)
 	{
 		var serializedObj = JsonSerializer.Serialize(obj);
-		var bytes = System.Text.Encoding.UTF8.GetBytes(serializedObj);
-		return bytes;
+		return System.Text.Encoding.UTF8.GetBytes(serializedObj);
 	}
 
 	/// <summary>

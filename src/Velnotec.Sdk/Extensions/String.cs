@@ -33,8 +33,7 @@ public static class String
 
 		// Only the first character is upper-cased, using the current culture; the rest is kept as
 		// is.
-		string returnValue = $"{input[0].ToString().ToUpper().AsSpan()}{input.AsSpan()[1..]}";
-		return returnValue;
+		return $"{input[0].ToString().ToUpper().AsSpan()}{input.AsSpan()[1..]}";
 	}
 
 	/// <summary>

@@ -53,11 +53,7 @@ public class ApiService
         .WithUrl(Constants.SignalRUrl, options =>
         {
             // Fetched on every connect and reconnect, so a refreshed token is picked up.
-            options.AccessTokenProvider = async () =>
-            {
-                var r = await authClient.GetTokenAsync();
-                return r;
-            };
+            options.AccessTokenProvider = async () => await authClient.GetTokenAsync();
         })
         .WithAutomaticReconnect(new SignalRReconnectPolicy())
         .Build();
@@ -327,8 +323,7 @@ public class ApiService
                 var data = Convert.FromBase64String(payload["data"].ToString());
                 var decrypt = SuiteB.Decrypt(encryptionKey, new ArraySegment<byte>(data));
 
-                var result = await authClient.AuthenticateAsync(Encoding.UTF8.GetString(decrypt));
-                return result;
+                return await authClient.AuthenticateAsync(Encoding.UTF8.GetString(decrypt));
             }
 
             return false;

@@ -83,7 +83,7 @@ public class WindowsProtectionService
                             Console.WriteLine($"Idle Elapsed Minute {idleMinutes}");
                             // Set first, so a handler that fails at once can reset it for a retry.
                             lastReportingIdleMinute = (long)idleMinutes;
-                            IdleMinuteElapsed?.Invoke(this, ((long)idleMinutes));
+                            IdleMinuteElapsed?.Invoke(this, (long)idleMinutes);
                         }
                     }
                     else if (lastReportingIdleMinute > 0)
@@ -154,7 +154,6 @@ public class WindowsProtectionService
 
                     return true;
                 }
-                ;
             }
             return false;
         }
